@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Name entry screen; the behaviour comes from UIScreen.
+/// </summary>
+public class UINameScreen : UIScreen
+{
+
+}
