@@ -1,0 +1,6 @@
+public enum GameResult
+{
+    Win,
+    Lose,
+    Draw
+}

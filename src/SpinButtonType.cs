@@ -1,0 +1,6 @@
+public enum SpinButtonType
+{
+    None,
+    Free,
+    Ads
+}

@@ -1,0 +1,14 @@
+// Stand-in for Google Mobile Ads' GoogleMobileAds.Api.AdRequest and its Builder: an ad request with no targeting.
+namespace GoogleMobileAds.Api
+{
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public AdRequest Build()
+            {
+                return new AdRequest();
+            }
+        }
+    }
+}
