@@ -19,7 +19,8 @@ public static class Program
 
     static readonly BlockingCollection<string> commands = new BlockingCollection<string>();
     static readonly Queue<Action> inputSteps = new Queue<Action>();
-    static double waitUntil;
+    static readonly Stopwatch clock = Stopwatch.StartNew();
+    static double waitUntil, lastFrame;
 
     public static int Main(string[] args)
     {
@@ -30,14 +31,7 @@ public static class Program
             if (args[i] == "--device") device = args[i + 1];
             if (args[i] == "--server") server = args[i + 1];
         }
-
-        string dataDir = Environment.GetEnvironmentVariable("TTT_DATA") ?? ".ttt-data";
-        Directory.CreateDirectory(dataDir);
-        Engine.DeviceId = device;
-        Engine.PlayerPrefsPath = Path.Combine(dataDir, device + ".prefs.json");
-        PhotonNetwork.ServerAddress = server;
-        Engine.SceneBuilder = Scenes.Build;
-        SceneManager.LoadScene("Menu");
+        Start(device, server);
 
         new Thread(() =>
         {
@@ -46,27 +40,58 @@ public static class Program
                 commands.Add(line);
         }) { IsBackground = true }.Start();
 
-        Stopwatch clock = Stopwatch.StartNew();
-        double last = 0;
         while (!Engine.QuitRequested)
-        {
-            double now = clock.Elapsed.TotalSeconds;
-            if (inputSteps.Count > 0)
-                inputSteps.Dequeue()();
-            else
-                while (now >= waitUntil && inputSteps.Count == 0 && !Engine.QuitRequested && commands.TryTake(out string command))
-                    Run(command.Trim(), now);
-
-            Engine.Step((float)Math.Min(now - last, 0.1));
-            last = now;
-            Console.Out.Flush();
-
-            double sleep = FrameTime - (clock.Elapsed.TotalSeconds - now);
-            if (sleep > 0)
-                Thread.Sleep(TimeSpan.FromSeconds(sleep));
-        }
+            Frame();
         Console.Out.Flush();
         return 0;
+    }
+
+    /// <summary>
+    /// Sets up the device and loads scene "Menu", as Unity does when the app starts.
+    /// </summary>
+    public static void Start(string device, string server)
+    {
+        string dataDir = Environment.GetEnvironmentVariable("TTT_DATA") ?? ".ttt-data";
+        Directory.CreateDirectory(dataDir);
+        Engine.Reset();
+        Engine.DeviceId = device;
+        Engine.PlayerPrefsPath = Path.Combine(dataDir, device + ".prefs.json");
+        PhotonNetwork.ServerAddress = server;
+        Engine.SceneBuilder = Scenes.Build;
+        SceneManager.LoadScene("Menu");
+    }
+
+    /// <summary>
+    /// Runs the given commands, then the frames until they are all done or the game quits.
+    /// </summary>
+    public static void Play(params string[] lines)
+    {
+        foreach (string line in lines)
+            commands.Add(line);
+        while (!Engine.QuitRequested && (commands.Count > 0 || inputSteps.Count > 0 || clock.Elapsed.TotalSeconds < waitUntil))
+            Frame();
+    }
+
+    /// <summary>
+    /// One frame: the next input step or the commands that are due, then the engine's frame; it
+    /// lasts about a thirtieth of a second.
+    /// </summary>
+    static void Frame()
+    {
+        double now = clock.Elapsed.TotalSeconds;
+        if (inputSteps.Count > 0)
+            inputSteps.Dequeue()();
+        else
+            while (now >= waitUntil && inputSteps.Count == 0 && !Engine.QuitRequested && commands.TryTake(out string command))
+                Run(command.Trim(), now);
+
+        Engine.Step((float)Math.Min(now - lastFrame, 0.1));
+        lastFrame = now;
+        Console.Out.Flush();
+
+        double sleep = FrameTime - (clock.Elapsed.TotalSeconds - now);
+        if (sleep > 0)
+            Thread.Sleep(TimeSpan.FromSeconds(sleep));
     }
 
     static void Run(string command, double now)
@@ -141,9 +166,11 @@ public static class Program
         inputSteps.Enqueue(() => Engine.SetMouse(to, false));
     }
 
-    static bool Shown(Component c)
+    static bool Shown(UIScreen screen)
     {
-        return c.gameObject.activeInHierarchy && (!(c is UIPopUp popUp) || popUp.popuop == null || popUp.popuop.gameObject.activeInHierarchy);
+        if (screen is UILoading loading)
+            return loading.blockPanel.gameObject.activeInHierarchy;
+        return !(screen is UIPopUp popUp) || popUp.popuop.gameObject.activeInHierarchy;
     }
 
     static void Show()

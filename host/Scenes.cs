@@ -74,13 +74,14 @@ public static class Scenes
         ui.playWithFriendsScreen = friends;
 
         ui.uiSettingMenu = PopUp<UISettingMenu>("SettingMenu", canvas);
-        Toggle("MusicButton", ui.uiSettingMenu.popuop, "SOUNDON");
-        Toggle("FxSoundButton", ui.uiSettingMenu.popuop, "FXON");
+        Button("MusicButton", ui.uiSettingMenu.popuop, "SOUNDON");
+        Button("FxSoundButton", ui.uiSettingMenu.popuop, "FXON");
         ui.uiSettingMenu.changeNameMenu = PopUp<UIPopUp>("ChangeNameMenu", ui.uiSettingMenu.transform, true);
         ui.uiSettingMenu.inputName = Input("inputName", ui.uiSettingMenu.changeNameMenu.popuop);
 
         ui.uiLeaderboardMenu = PopUp<UILeaderboardMenu>("LeaderboardMenu", canvas);
         ReuseScroller.MyCell cell = Add<ReuseScroller.MyCell>("PlayerCell", ui.uiLeaderboardMenu.popuop);
+        ui.uiLeaderboardMenu.playerCell = cell;
         cell.textRank = Text("textRank", cell.transform);
         cell.textName = Text("textName", cell.transform);
         cell.textWins = Text("textWins", cell.transform);
@@ -300,11 +301,6 @@ public static class Scenes
         button.PrefButtonToggleKey = toggleKey;
         button.stateSprites = toggleKey == null ? new Sprite[0] : new[] { Art(name + "On", 100), Art(name + "Off", 100) };
         return button;
-    }
-
-    static void Toggle(string name, Transform parent, string key)
-    {
-        Button(name, parent, key);
     }
 
     /// <summary>

@@ -56,30 +56,15 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        // The nearest active collider along the ray from origin (a zero direction tests the point only).
+        // A point test, as the game only casts with a zero direction: the first active collider whose bounds hold origin.
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
-            var hit = new RaycastHit2D();
-            float best = float.MaxValue;
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
             {
                 Bounds b = c.bounds;
-                float t0 = 0, t1 = float.MaxValue;
-                bool Slab(float o, float d, float lo, float hi)
-                {
-                    if (d == 0) return o >= lo && o <= hi;
-                    float a = (lo - o) / d, z = (hi - o) / d;
-                    t0 = Math.Max(t0, Math.Min(a, z));
-                    t1 = Math.Min(t1, Math.Max(a, z));
-                    return t0 <= t1;
-                }
-                if (Slab(origin.x, direction.x, b.min.x, b.max.x) && Slab(origin.y, direction.y, b.min.y, b.max.y) && t0 < best)
-                {
-                    best = t0;
-                    hit.collider = c;
-                }
+                if (origin.x >= b.min.x && origin.x <= b.max.x && origin.y >= b.min.y && origin.y <= b.max.y) return new RaycastHit2D { collider = c };
             }
-            return hit;
+            return new RaycastHit2D();
         }
     }
 

@@ -316,7 +316,7 @@ namespace UnityEngine
         }
 
         // Instantiate: a new GameObject tree with shallow copies of every component; references into the
-        // original tree are pointed at the copy, and lists/arrays get their own copies, as Unity's clone does.
+        // original tree are pointed at the copy.
         internal static T Clone<T>(T original, Transform parent, bool world, Vector3 position, Quaternion rotation) where T : Object
         {
             var src = original as GameObject ?? (original as Component).gameObject;
@@ -325,7 +325,7 @@ namespace UnityEngine
             building = true;
             var copy = CopyTree(src, map);
             copy.name = src.name + "(Clone)";
-            foreach (var c in Tree(copy)) Remap(c, map);
+            foreach (var c in Tree(copy).Where(c => !(c is Transform))) Remap(c, map);
             if (!(parent is null)) copy.transform.SetParent(parent, false);
             if (world)
             {
@@ -367,35 +367,9 @@ namespace UnityEngine
 
         static void Remap(Component k, Dictionary<Object, Object> map)
         {
-            if (k is Transform) return;
-            object M(object v) => v is Object o && map.TryGetValue(o, out var n) ? n : v;
             for (var t = k.GetType(); t != typeof(Component); t = t.BaseType)
-            {
                 foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    var v = f.GetValue(k);
-                    if (v is Object)
-                    {
-                        f.SetValue(k, M(v));
-                    }
-                    else if (v is Array a)
-                    {
-                        var a2 = (Array)a.Clone();
-                        for (int i = 0; i < a2.Length; i++) a2.SetValue(M(a2.GetValue(i)), i);
-                        f.SetValue(k, a2);
-                    }
-                    else if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        var l2 = (IList)Activator.CreateInstance(v.GetType());
-                        foreach (var e in l) l2.Add(M(e));
-                        f.SetValue(k, l2);
-                    }
-                    else if (v is Events.UnityEventBase)
-                    {
-                        f.SetValue(k, Activator.CreateInstance(v.GetType()));
-                    }
-                }
-            }
+                    if (f.GetValue(k) is Object o && map.TryGetValue(o, out var n)) f.SetValue(k, n);
         }
     }
 }

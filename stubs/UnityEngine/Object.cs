@@ -29,7 +29,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public override bool Equals(object o) => o is Object ob ? this == ob : o is null && destroyed;
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name + " (" + GetType().FullName + ")";
         internal Object Copy() => (Object)MemberwiseClone();
 
         public static void Destroy(Object obj)
@@ -167,26 +166,21 @@ namespace UnityEngine
         internal int frame;
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
         public HeaderAttribute(string header) { }
     }
 
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class SpaceAttribute : Attribute
     {
         public SpaceAttribute(float height) { }
     }
 
     // AddComponent adds the required component first, as Unity does.
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
