@@ -136,18 +136,7 @@ public static class Scenes
         Obj("GameManagerBot").AddComponent<GameManagerBot>();
         Obj("MySwipe").AddComponent<MySwipe>();
 
-        Grid grid = new GameObject("Grid").AddComponent<Grid>();
-        grid.sqaureProperty = new[]
-        {
-            new Grid.SquareProperty { squarSprite = Art("empty", 160), squareColour = Color.white },
-            new Grid.SquareProperty { squarSprite = Art("circle", 160), squareColour = new Color(0.2f, 0.6f, 1f, 1f) },
-            new Grid.SquareProperty { squarSprite = Art("cross", 160), squareColour = new Color(1f, 0.3f, 0.3f, 1f) },
-        };
-        GameObject square = new GameObject("Square");
-        square.SetActive(false);
-        square.AddComponent<SpriteRenderer>().sprite = grid.sqaureProperty[0].squarSprite;
-        square.AddComponent<BoxCollider2D>().size = new Vector2(1.6f, 1.6f);
-        grid.squarePrefab = square.AddComponent<Square>();
+        Grid();
 
         UIController ui = Obj("UIController").AddComponent<UIController>();
         Transform canvas = ui.transform;
@@ -180,6 +169,26 @@ public static class Scenes
         ui.uiNoEnoughPoints = NoEnoughPoints(canvas);
 
         Blend();
+    }
+
+    /// <summary>
+    /// The board with its look for each SquareState and its square prefab.
+    /// </summary>
+    public static Grid Grid()
+    {
+        Grid grid = new GameObject("Grid").AddComponent<Grid>();
+        grid.sqaureProperty = new[]
+        {
+            new Grid.SquareProperty { squarSprite = Art("empty", 160), squareColour = Color.white },
+            new Grid.SquareProperty { squarSprite = Art("circle", 160), squareColour = new Color(0.2f, 0.6f, 1f, 1f) },
+            new Grid.SquareProperty { squarSprite = Art("cross", 160), squareColour = new Color(1f, 0.3f, 0.3f, 1f) },
+        };
+        GameObject square = new GameObject("Square");
+        square.SetActive(false);
+        square.AddComponent<SpriteRenderer>().sprite = grid.sqaureProperty[0].squarSprite;
+        square.AddComponent<BoxCollider2D>().size = new Vector2(1.6f, 1.6f);
+        grid.squarePrefab = square.AddComponent<Square>();
+        return grid;
     }
 
     static UIPlayerIcon Icon(string name, Transform parent)
