@@ -98,6 +98,7 @@ public static class Scenes
 
         UISpinButton spin = Obj("UISpinButton").AddComponent<UISpinButton>();
         spin.spinButton = Button("SpinButton", spin.transform, "SPINTYPEFREE");
+        Text("textSpinButton", spin.spinButton.transform, "SPIN");
         spin.spinButton.gameObject.SetActive(false);
         UISpinWheelOfCoins wheel = PopUp<UISpinWheelOfCoins>("SpinWheelOfCoins", spin.transform);
         wheel.spinWheel = Obj("SpinWheel", wheel.popuop).GetComponent<RectTransform>();

@@ -48,7 +48,8 @@ public class GameManagerTTT : PhotonPlayerExtension
     int winResult; //0 no one, 1 Localplayer, 2 Opponents
 
     //For Result UI show
-    GameResult gameResult;
+    [HideInInspector]
+    public GameResult gameResult;
 
     private void OnEnable()
     {

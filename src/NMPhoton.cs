@@ -60,6 +60,7 @@ public class NMPhoton : Photon.PunBehaviour
         PhotonNetwork.AuthValues = new AuthenticationValues(SystemInfo.deviceUniqueIdentifier);
         PhotonNetwork.playerName = GetStoredPlayerName();
         Connect();
+        SoundManager.Instance.PlaySoundMusicOf(SoundName.MenuLoop, false, true);
 
         UILoading loading = FindObjectOfType<UILoading>();
         if (loading != null)
@@ -89,6 +90,7 @@ public class NMPhoton : Photon.PunBehaviour
             {
                 showMenuOnLoad = false;
                 ui.ShowMenuScreen();
+                SoundManager.Instance.PlaySoundMusicOf(SoundName.MenuLoop, false, true);
             }
         }
     }
@@ -336,7 +338,17 @@ public class NMPhoton : Photon.PunBehaviour
             if (bot != string.Empty)
                 SeatBot(bot);
             CancelInvoke("LoadGame");
-            LoadGame();
+            if (ValidateRoomWithPlayerCount())
+            {
+                LoadGame();
+            }
+            else
+            {
+                // The opponent has left this game for good: nothing to come back to.
+                PhotonNetwork.LeaveRoom(false);
+                pending = was;
+                OnPhotonJoinRoomFailed(null);
+            }
             return;
         }
 

@@ -267,6 +267,7 @@ public class UIController : MonoBehaviour
 
     public void ShowWinScreen(GameResult result)
     {
+        gameManager.gameResult = result;
         EscapeButtonManager.Instance.OpenMenu(MenuType.GameOverMenu);
         winScreen.ShowPopUpMenu(0.9f);
 
