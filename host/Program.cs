@@ -11,7 +11,9 @@ using System.Reflection;
 using System.Threading;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -137,6 +139,15 @@ public static class Program
     static void Press(string typeAndMethod)
     {
         Component target = Find(typeAndMethod, out string method);
+        if (Scenes.Wired.TryGetValue(target.GetType().Name + "." + method, out Button button) && button != null && button.gameObject.activeInHierarchy)
+        {
+            // A wired button is pressed as a touch does it: pointer down, pointer up, then its On Click list.
+            foreach (EventTriggerType kind in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
+                foreach (EventTrigger.Entry entry in button.GetComponent<EventTrigger>().triggers.Where(e => e.eventID == kind))
+                    entry.callback.Invoke(new BaseEventData());
+            button.onClick.Invoke();
+            return;
+        }
         target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, System.Type.EmptyTypes).Invoke(target, null);
     }
 

@@ -2,12 +2,17 @@
 // every reference the scripts read, blank placeholder art, one blank clip per SoundName, and the
 // screens and popups inactive until shown.
 using System;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class Scenes
 {
+    // The buttons whose On Click list calls a method, by "Type.Method": `press` goes through them.
+    public static readonly Dictionary<string, Button> Wired = new Dictionary<string, Button>();
+
     public static void Build(string scene)
     {
         if (scene == "Menu")
@@ -36,14 +41,9 @@ public static class Scenes
         processing.blockPanel = Add<Image>("BlockPanel", processing.processingUI.transform);
         processing.messageText = Text("textProcessing", processing.processingUI.transform);
 
-        UIPointManager pointManager = Obj("UIPointManager").AddComponent<UIPointManager>();
-        UICoinCollector coins = Add<UICoinCollector>("UICoinCollector", pointManager.transform);
-        coins.backroundPanel = Add<Image>("CoinBackground", coins.transform, false);
-        coins.prefCoin = Add<Image>("Coin", coins.transform, false).rectTransform;
-        coins.MainCointIconPosition = Obj("CoinIcon", pointManager.transform).GetComponent<RectTransform>();
-        UIPointText pointText = Add<UIPointText>("UIPointText", pointManager.transform);
-        pointText.pointsText = Text("textPoints", pointText.transform);
-        pointText.pointsAddText = Text("textPointsAdd", pointText.transform);
+        // Kept across scenes with no single-instance guard, so it is made on the first load only.
+        if (UnityEngine.Object.FindObjectOfType<UIPointManager>() == null)
+            Points();
 
         UIController ui = Obj("UIController").AddComponent<UIController>();
         Transform canvas = ui.transform;
@@ -55,6 +55,9 @@ public static class Scenes
         ui.textWelcomPlayer = Text("textWelcomPlayer", ui.menuScreen.transform);
         ui.textPlayerWins = Text("textPlayerWins", ui.menuScreen.transform);
         ui.textOnlinePlayerCount = Text("textOnlinePlayerCount", ui.menuScreen.transform);
+        Button("SettingButton", ui.menuScreen.transform, null, ui.ShowSettingMenu);
+        Button("LeaderboardButton", ui.menuScreen.transform, null, ui.ShowLoeaderloardMenu);
+        Button("HelpButton", ui.menuScreen.transform, null, ui.ShowHelpMenu);
 
         ui.loadingPrevScreen = Screen<UIScreen>("LoadingPreviousRoom", canvas);
         Text("textLoadingPrevious", ui.loadingPrevScreen.transform, "Loading previous room...");
@@ -74,20 +77,24 @@ public static class Scenes
         ui.playWithFriendsScreen = friends;
 
         ui.uiSettingMenu = PopUp<UISettingMenu>("SettingMenu", canvas);
-        Button("MusicButton", ui.uiSettingMenu.popuop, "SOUNDON");
-        Button("FxSoundButton", ui.uiSettingMenu.popuop, "FXON");
+        Button("MusicButton", ui.uiSettingMenu.popuop, "SOUNDON", ui.uiSettingMenu.ToggleMusic);
+        Button("FxSoundButton", ui.uiSettingMenu.popuop, "FXON", ui.uiSettingMenu.ToggleFxSound);
+        Button("ChangeNameButton", ui.uiSettingMenu.popuop, null, ui.uiSettingMenu.ShowChangeNameMenu);
         ui.uiSettingMenu.changeNameMenu = PopUp<UIPopUp>("ChangeNameMenu", ui.uiSettingMenu.transform, true);
         ui.uiSettingMenu.inputName = Input("inputName", ui.uiSettingMenu.changeNameMenu.popuop);
+        Button("OkButton", ui.uiSettingMenu.changeNameMenu.popuop, null, ui.uiSettingMenu.ChangeName);
 
         ui.uiLeaderboardMenu = PopUp<UILeaderboardMenu>("LeaderboardMenu", canvas);
         ReuseScroller.MyCell cell = Add<ReuseScroller.MyCell>("PlayerCell", ui.uiLeaderboardMenu.popuop);
         ui.uiLeaderboardMenu.playerCell = cell;
+        Button("CloseButton", ui.uiLeaderboardMenu.popuop, null, ui.uiLeaderboardMenu.HideLeaderboardMenu);
         cell.textRank = Text("textRank", cell.transform);
         cell.textName = Text("textName", cell.transform);
         cell.textWins = Text("textWins", cell.transform);
 
         ui.uiHelpMenu = PopUp<UIHelpMenu>("HelpMenu", canvas);
         Text("textHelp", ui.uiHelpMenu.popuop, "Place three of your signs in a row to win");
+        Button("CloseButton", ui.uiHelpMenu.popuop, null, ui.uiHelpMenu.HideHelpMenu);
         ui.uiNoEnoughPoints = NoEnoughPoints(canvas);
 
         Blend();
@@ -105,6 +112,18 @@ public static class Scenes
         wheel.collectButton = Button("CollectButton", wheel.popuop).GetComponent<RectTransform>();
         wheel.startParticalSystem = Add<ParticleSystem>("Stars", wheel.popuop);
         spin.uiSpinWheelOfCoins = wheel;
+    }
+
+    static void Points()
+    {
+        UIPointManager pointManager = Obj("UIPointManager").AddComponent<UIPointManager>();
+        UICoinCollector coins = Add<UICoinCollector>("UICoinCollector", pointManager.transform);
+        coins.backroundPanel = Add<Image>("CoinBackground", coins.transform, false);
+        coins.prefCoin = Add<Image>("Coin", coins.transform, false).rectTransform;
+        coins.MainCointIconPosition = Obj("CoinIcon", pointManager.transform).GetComponent<RectTransform>();
+        UIPointText pointText = Add<UIPointText>("UIPointText", pointManager.transform);
+        pointText.pointsText = Text("textPoints", pointText.transform);
+        pointText.pointsAddText = Text("textPointsAdd", pointText.transform);
     }
 
     static void Sound()
@@ -302,7 +321,10 @@ public static class Scenes
         return popUp;
     }
 
-    static UIButtonExtension Button(string name, Transform parent, string toggleKey = null)
+    /// <summary>
+    /// A button; with onClick, wired to that method as its On Click list would be.
+    /// </summary>
+    static UIButtonExtension Button(string name, Transform parent, string toggleKey = null, UnityAction onClick = null)
     {
         GameObject go = Obj(name, parent);
         Image image = go.AddComponent<Image>();
@@ -310,6 +332,11 @@ public static class Scenes
         button.image = image;
         button.PrefButtonToggleKey = toggleKey;
         button.stateSprites = toggleKey == null ? new Sprite[0] : new[] { Art(name + "On", 100), Art(name + "Off", 100) };
+        if (onClick != null)
+        {
+            button.onClick.AddListener(onClick);
+            Wired[onClick.Target.GetType().Name + "." + onClick.Method.Name] = button;
+        }
         return button;
     }
 

@@ -340,7 +340,9 @@ public class NMPhoton : Photon.PunBehaviour
             CancelInvoke("LoadGame");
             if (ValidateRoomWithPlayerCount())
             {
-                LoadGame();
+                // A start shows "loading previous room" a moment first; a rejoin after a drop loads at once.
+                if (was == Pending.Resume) Invoke("LoadGame", LOAD_DELAY);
+                else LoadGame();
             }
             else
             {
@@ -413,6 +415,8 @@ public class NMPhoton : Photon.PunBehaviour
         if (!PhotonNetwork.inRoom)
             return;
         inGame = true;
+        // A started game takes no one else, also after a player has left it.
+        PhotonNetwork.room.IsOpen = false;
         PlayerPrefs.SetString(KEY_PREV_ROOM, PhotonNetwork.room.Name);
         PlayerPrefs.SetString(KEY_PREV_BOT, IsBotGame ? GetOpponentPlayer().NickName : string.Empty);
         SceneManager.LoadScene("Game");

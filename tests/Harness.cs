@@ -1,6 +1,7 @@
 // Runs the game as the host does: one device in this process, other devices as host processes,
 // all against one Photon stand-in server and a data folder of the test's own.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -14,12 +15,15 @@ public static class Harness
     static readonly PhotonServer server = new PhotonServer();
     public static readonly string Server = "127.0.0.1:" + server.Start(0);
     static string data;
+    static readonly List<Process> devices = new List<Process>();
 
     /// <summary>
     /// Starts this process's device on a new, empty data folder (or the last one, to restart).
     /// </summary>
     public static void Start(string device, bool restart = false)
     {
+        foreach (Process process in devices.Where(p => !p.HasExited))
+            process.Kill();
         PhotonNetwork.Disconnect();
         for (int i = 0; i < 100 && PhotonNetwork.connected; i++)
             Program.Play("wait 0.05");
@@ -88,6 +92,7 @@ public static class Harness
         };
         start.Environment["TTT_DATA"] = data;
         Process process = Process.Start(start);
+        devices.Add(process);
         foreach (string command in commands)
             process.StandardInput.WriteLine(command);
         process.StandardInput.Flush();
