@@ -140,6 +140,7 @@ public class AdsTests
     public void PrizesComeByTheirWeightsAndWeightZeroNever()
     {
         Harness.Start("ann");
+        Harness.Play("wait 0.1");
         UISpinWheelOfCoins wheel = Harness.Find<UISpinButton>().uiSpinWheelOfCoins;
         Dictionary<int, int> table = ((int[])Field(wheel, "points")).Zip((int[])Field(wheel, "waitght")).ToDictionary(p => p.First, p => p.Second);
         table[100] = 0;
