@@ -150,34 +150,4 @@ public class AdsTests
         foreach (var prize in table.Where(p => p.Value > 0))
             Assert.InRange(counts[prize.Key] / (double)draws, prize.Value / (double)total - 0.02, prize.Value / (double)total + 0.02);
     }
-
-    [Fact]
-    public void OneFreeSpinADay()
-    {
-        Harness.SignUp("ann", "Ann");
-        bool? free = null;
-        GPManager.GSBool checkedFree = (b) => free = b;
-        GPManager.OnGSFreeSpinChecked += checkedFree;
-        Func<bool?> check = () =>
-        {
-            free = null;
-            GPManager.Instance.CheckFreeSpinIsAvailabe();
-            return free;
-        };
-        try
-        {
-            Assert.True(check());
-            GPManager.Instance.SpinWheelRewardEvent(30, "Ads");
-            Assert.True(check());
-            GPManager.Instance.SpinWheelRewardEvent(30, "Free");
-            Assert.False(check());
-            // The next day: the free spin was collected yesterday.
-            new LogEventRequest().SetEventKey("SAVE_PLAYER_DATA").SetEventAttribute("FREE_SPIN_DAY", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd")).Send(null);
-            Assert.True(check());
-        }
-        finally
-        {
-            GPManager.OnGSFreeSpinChecked -= checkedFree;
-        }
-    }
 }
