@@ -12,7 +12,7 @@ namespace DG.Tweening
 
     public enum Ease { Linear, InOutSine, InExpo, OutExpo, InBack, OutBack, OutBounce }
     public enum LoopType { Restart, Yoyo }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, FastBeyond360, LocalAxisAdd }
 
     public abstract class Tween
     {

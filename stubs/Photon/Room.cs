@@ -16,7 +16,6 @@ public class Room
         MaxPlayers = (int)m[3];
         open = (bool)m[4];
         visible = (bool)m[5];
-        PlayerTtl = (int)m[6];
         CustomProperties = PhotonNetwork.ToHashtable(m[7]);
         masterId = (int)m[8];
         foreach (object[] s in (object[])m[10])
@@ -35,11 +34,9 @@ public class Room
 
     public string Name { get; private set; }
     public int MaxPlayers { get; private set; }
-    public int PlayerTtl { get; private set; }
     public int PlayerCount { get { return players.Count; } }
     public Hashtable CustomProperties { get; private set; }
     public bool IsOpen { get { return open; } set { open = value; PhotonNetwork.Send(Op.RoomFlags, open, visible); } }
-    public bool IsVisible { get { return visible; } set { visible = value; PhotonNetwork.Send(Op.RoomFlags, open, visible); } }
 
     // As PUN classic: sent, applied here, and this client's callback raised at once; a key set to null is removed.
     public void SetCustomProperties(Hashtable propertiesToSet)

@@ -3,15 +3,9 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public abstract class TMP_Text : MaskableGraphic
+    public abstract class TMP_Text : Graphic
     {
         public virtual string text { get; set; } = "";
-
-        public float alpha
-        {
-            get { return color.a; }
-            set { var c = color; c.a = value; color = c; }
-        }
     }
 
     public class TextMeshProUGUI : TMP_Text

@@ -68,12 +68,7 @@ namespace UnityEngine
         }
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
-
-    public sealed class SpriteRenderer : Renderer
+    public sealed class SpriteRenderer : Component
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;

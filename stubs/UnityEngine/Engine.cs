@@ -52,7 +52,6 @@ namespace UnityEngine
         {
             if (pendingScene != null) LoadScene();
             Time.frameCount++;
-            Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             if (BeforeUpdate != null) foreach (Action a in BeforeUpdate.GetInvocationList()) Guard(a);
             Input.NextFrame();
@@ -84,7 +83,7 @@ namespace UnityEngine
             DOTween.tweens.Clear();
             pendingScene = null;
             building = false;
-            Time.time = Time.deltaTime = 0;
+            Time.time = 0;
             Time.frameCount = 0;
             Input.Clear();
         }
@@ -196,7 +195,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, root = routine, name = name };
+            var c = new Coroutine { owner = owner, name = name };
             c.stack.Push(routine);
             routines.Add(c);
             Advance(c);

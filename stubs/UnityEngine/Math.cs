@@ -42,16 +42,11 @@ namespace UnityEngine
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
-        public float sqrMagnitude => x * x + y * y + z * z;
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-        public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
-        public override int GetHashCode() => HashCode.Combine(x, y, z);
     }
 
     public struct Quaternion
@@ -87,8 +82,6 @@ namespace UnityEngine
             return Axis(e.y, 1) * Axis(e.x, 0) * Axis(e.z, 2);
         }
 
-        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
-
         public Vector3 eulerAngles
         {
             get
@@ -114,8 +107,6 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b) : this(r, g, b, 1) { }
-
         public static Color white => new Color(1, 1, 1, 1);
         public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
         public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
@@ -125,12 +116,10 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x, y, width, height;
+        public float width, height;
 
         public Rect(float x, float y, float width, float height)
         {
-            this.x = x;
-            this.y = y;
             this.width = width;
             this.height = height;
         }

@@ -26,7 +26,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public override bool Equals(object o) => o is Object ob ? this == ob : o is null && destroyed;
         public override int GetHashCode() => base.GetHashCode();
         internal Object Copy() => (Object)MemberwiseClone();
@@ -46,7 +45,6 @@ namespace UnityEngine
             else Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null, false, default, default);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Clone(original, null, true, position, rotation);
         public static T FindObjectOfType<T>() where T : Object => Engine.Find<T>().FirstOrDefault();
@@ -57,8 +55,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool keep, activeFlag = true;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -81,7 +77,6 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)Engine.AddComponent(this, typeof(T));
-        public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType);
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -123,7 +118,6 @@ namespace UnityEngine
         internal bool started;
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingInvoke { owner = this, name = methodName, due = Time.time + time });
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.name == methodName);
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
 
@@ -138,27 +132,19 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.name == methodName);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.root == routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this));
         public static void print(object message) => Debug.Log(message);
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal string name;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal float wakeAt;
         internal Coroutine waitFor;

@@ -10,11 +10,10 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -91,19 +90,16 @@ namespace UnityEngine
         class Store
         {
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
         }
 
         static Store s = new Store();
 
         public static int GetInt(string key, int defaultValue = 0) => s.Ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => s.Floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => s.Strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => s.Ints.ContainsKey(key) || s.Floats.ContainsKey(key) || s.Strings.ContainsKey(key);
+        public static bool HasKey(string key) => s.Ints.ContainsKey(key) || s.Strings.ContainsKey(key);
 
         public static void SetInt(string key, int value) => Set(s.Ints, key, value);
-        public static void SetFloat(string key, float value) => Set(s.Floats, key, value);
         public static void SetString(string key, string value) => Set(s.Strings, key, value);
 
         static void Set<T>(Dictionary<string, T> into, string key, T value)
@@ -119,12 +115,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static void DeleteAll()
-        {
-            s = new Store();
-            Save();
-        }
-
         public static void Save()
         {
             if (Engine.PlayerPrefsPath != null) File.WriteAllText(Engine.PlayerPrefsPath, JsonSerializer.Serialize(s));
@@ -133,7 +123,6 @@ namespace UnityEngine
         static void Remove(string key)
         {
             s.Ints.Remove(key);
-            s.Floats.Remove(key);
             s.Strings.Remove(key);
         }
 

@@ -19,8 +19,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public Vector3 lossyScale => parentT is null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 
         public Vector3 position

@@ -9,15 +9,10 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public abstract class UnityEventBase
-    {
-    }
-
-    public class UnityEvent : UnityEventBase
+    public class UnityEvent
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
 
         public void Invoke()
         {
@@ -25,11 +20,10 @@ namespace UnityEngine.Events
         }
     }
 
-    public class UnityEvent<T0> : UnityEventBase
+    public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
 
         public void Invoke(T0 arg0)
         {
@@ -46,14 +40,13 @@ namespace UnityEngine.EventSystems
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
-        protected virtual void OnDisable() { }
     }
 
     public class BaseEventData
     {
     }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+    public enum EventTriggerType { PointerDown, PointerUp, PointerClick }
 
     public class EventTrigger : MonoBehaviour
     {
@@ -79,11 +72,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         float fill = 1;
         public Sprite sprite { get; set; }
@@ -95,9 +84,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
-        public virtual string text { get; set; } = "";
     }
 
     public struct ColorBlock
@@ -108,7 +96,7 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { None, ColorTint }
 
         Graphic target;
         public bool interactable { get; set; } = true;
