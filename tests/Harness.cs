@@ -22,8 +22,9 @@ public static class Harness
     /// </summary>
     public static void Start(string device, bool restart = false)
     {
-        foreach (Process process in devices.Where(p => !p.HasExited))
-            process.Kill();
+        if (!restart)
+            foreach (Process process in devices.Where(p => !p.HasExited))
+                process.Kill();
         PhotonNetwork.Disconnect();
         for (int i = 0; i < 100 && PhotonNetwork.connected; i++)
             Program.Play("wait 0.05");
@@ -42,7 +43,12 @@ public static class Harness
     public static void SignUp(string device, string name)
     {
         Start(device);
-        Play("wait 1", "type UIController.inputFieldName " + name, "press UIController.EnterName", "wait 2");
+        Play(SignUpCommands(name));
+    }
+
+    static string[] SignUpCommands(string name)
+    {
+        return new[] { "wait 1", "type UIController.inputFieldName " + name, "press UIController.EnterName", "wait 2" };
     }
 
     /// <summary>
@@ -81,9 +87,10 @@ public static class Harness
     }
 
     /// <summary>
-    /// Another device as a host process reading the given commands; gives back all it printed.
+    /// Another device as a host process that signs up under the name, then reads the commands;
+    /// more can be sent later.
     /// </summary>
-    public static Process Device(string device, params string[] commands)
+    public static Process Device(string device, string name, params string[] commands)
     {
         ProcessStartInfo start = new ProcessStartInfo("dotnet", typeof(Program).Assembly.Location + " --device " + device + " --server " + Server)
         {
@@ -93,10 +100,16 @@ public static class Harness
         start.Environment["TTT_DATA"] = data;
         Process process = Process.Start(start);
         devices.Add(process);
-        foreach (string command in commands)
-            process.StandardInput.WriteLine(command);
-        process.StandardInput.Flush();
+        Send(process, SignUpCommands(name));
+        Send(process, commands);
         return process;
+    }
+
+    public static void Send(Process device, params string[] commands)
+    {
+        foreach (string command in commands)
+            device.StandardInput.WriteLine(command);
+        device.StandardInput.Flush();
     }
 
     public static string Output(Process process)

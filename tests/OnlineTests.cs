@@ -10,27 +10,6 @@ using Xunit;
 
 public class OnlineTests
 {
-    // A device process that signs up, then runs the commands; more can be sent later.
-    static Process Device(string device, string name, params string[] commands)
-    {
-        return Harness.Device(device, new[] { "wait 1", "type UIController.inputFieldName " + name, "press UIController.EnterName", "wait 2" }.Concat(commands).ToArray());
-    }
-
-    // This device's program ends and starts again, as Harness.Start does but keeping the device processes.
-    static void Restart(string device)
-    {
-        PhotonNetwork.Disconnect();
-        Within(() => !PhotonNetwork.connected);
-        Program.Start(device, Harness.Server);
-    }
-
-    static void Send(Process p, params string[] commands)
-    {
-        foreach (string c in commands)
-            p.StandardInput.WriteLine(c);
-        p.StandardInput.Flush();
-    }
-
     // What the device printed up to the first line with the text.
     static string Read(Process p, string text)
     {
@@ -67,7 +46,7 @@ public class OnlineTests
     public void QuickMatchPutsBothInOneGameThatAStartAfterTheEndResumes()
     {
         Harness.SignUp("qa", "Ann");
-        Process bob = Device("qb", "Bob", "press UIController.PlayGame", "wait 1", "show", "wait 2", "show");
+        Process bob = Harness.Device("qb", "Bob", "press UIController.PlayGame", "wait 1", "show", "wait 2", "show");
         Harness.Play("press UIController.PlayGame");
         Assert.Contains("textLocalPlayerName: Ann", See("[WaitingForPlayer]"));
         See("textOpponentPlayerName: Bob");
@@ -80,18 +59,18 @@ public class OnlineTests
         // Ann moves first (her room), then her program ends and starts again.
         Harness.Play("wait 1", "tap 4");
         See(".O.");
-        Restart("qa");
+        Harness.Start("qa", true);
         See("Loading previous room...");
         Assert.Contains(".O.", See("OpponentIconName: Bob"));
 
         // Once more, but she cancels: back on the menu, out of the game, which Bob sees.
-        Restart("qa");
+        Harness.Start("qa", true);
         See("Loading previous room...");
         string screen = Harness.Play("press UIController.CancelLoadingPreviousRoom", "wait 1", "show");
         Assert.Contains("[MainMenu]", screen);
         Assert.DoesNotContain("[LoadingPreviousRoom]", screen);
         Assert.False(PhotonNetwork.inRoom);
-        Send(bob, "wait 7", "show", "quit");
+        Harness.Send(bob, "wait 7", "show", "quit");
         Assert.Contains("Ann has left the game", Harness.Output(bob));
     }
 
@@ -99,8 +78,8 @@ public class OnlineTests
     public void FriendsJoinByCode_NotWithAWrongCodeOrIntoAFullRoomOrUnderATakenName()
     {
         Harness.SignUp("fa", "Ann");
-        Process bob = Device("fb", "Bob", "press UIController.ShowPlayWithFriendsUI", "wait 1", "press UIPlayWithFriends.ShowCreatePWFScreen", "wait 1", "show", "press UIPlayWithFriends.ShareRoomCode");
-        Process cid = Device("fc", "Cid", "press UIController.ShowPlayWithFriendsUI", "wait 1", "press UIPlayWithFriends.ShowJoinPWFScreen", "wait 1",
+        Process bob = Harness.Device("fb", "Bob", "press UIController.ShowPlayWithFriendsUI", "wait 1", "press UIPlayWithFriends.ShowCreatePWFScreen", "wait 1", "show", "press UIPlayWithFriends.ShareRoomCode");
+        Process cid = Harness.Device("fc", "Cid", "press UIController.ShowPlayWithFriendsUI", "wait 1", "press UIPlayWithFriends.ShowJoinPWFScreen", "wait 1",
             "press UIPlayWithFriends.OnJoinPWFScreen", "wait 1", "show", "type UIPlayWithFriends.inputFieldRoomCode x", "press UIPlayWithFriends.OnJoinPWFScreen", "wait 1", "show");
         string shared = Read(bob, "[share]");
         string code = Regex.Match(shared, @"\[share\] (\d+) Use this code to play with Bob").Groups[1].Value;
@@ -121,7 +100,7 @@ public class OnlineTests
             NMPhoton.Instance.PNCreateCustomRoom();
             Within(() => createFailed == 1);
 
-            Send(cid, "type UIPlayWithFriends.inputFieldRoomCode " + code, "press UIPlayWithFriends.OnJoinPWFScreen", "wait 3", "show");
+            Harness.Send(cid, "type UIPlayWithFriends.inputFieldRoomCode " + code, "press UIPlayWithFriends.OnJoinPWFScreen", "wait 3", "show");
             Read(cid, "OpponentIconName: Bob");
             NMPhoton.Instance.PNJoinCustomRoom();
             Within(() => joinFailed == 1);
@@ -132,8 +111,8 @@ public class OnlineTests
             NMPhoton.OnPhotonCustomRoomCreateFailed -= onCreate;
             NMPhoton.OnPhotonCustomRoomJoinFailed -= onJoin;
         }
-        Send(bob, "show", "quit");
-        Send(cid, "quit");
+        Harness.Send(bob, "show", "quit");
+        Harness.Send(cid, "quit");
         Assert.Contains("OpponentIconName: Cid", Harness.Output(bob));
         Harness.Output(cid);
     }

@@ -15,19 +15,12 @@ public class RoundTests
         return char.ToUpper(device[0]) + device.Substring(1);
     }
 
-    static void Send(Process device, params string[] commands)
-    {
-        foreach (string command in commands)
-            device.StandardInput.WriteLine(command);
-        device.StandardInput.Flush();
-    }
-
     /// <summary>
     /// The other device's screens, the last one last.
     /// </summary>
     static string[] Quit(Process device)
     {
-        Send(device, "quit");
+        Harness.Send(device, "quit");
         return Harness.Output(device).Split("--- screen");
     }
 
@@ -37,8 +30,7 @@ public class RoundTests
     static Process Match(string me, string other)
     {
         Harness.SignUp(me, Name(me));
-        Process device = Harness.Device(other, "wait 1", "type UIController.inputFieldName " + Name(other),
-            "press UIController.EnterName", "wait 2", "press UIController.PlayGame");
+        Process device = Harness.Device(other, Name(other), "press UIController.PlayGame");
         Harness.Until("ONLINE PLAYERS: 8");
         Harness.Play("press UIController.PlayGame");
         Assert.Contains("Round:1", Harness.Until("Round:1", 20));
@@ -54,7 +46,7 @@ public class RoundTests
         {
             if (i % 2 == 1)
             {
-                Send(other, moves[i]);
+                Harness.Send(other, moves[i]);
                 continue;
             }
             Harness.Until(Name(me) + "'s turn", 5);
@@ -75,7 +67,7 @@ public class RoundTests
 
         Turns(bob, "ann", "tap 4", "show\ndrag 0 off\nwait 0.3\nshow\ndrag 0 1", "tap 0", "tap 8", "tap 6", "tap 3", "tap 2");
         screen = Harness.Play("wait 3.5", "show");
-        Send(bob, "wait 2", "show");
+        Harness.Send(bob, "wait 2", "show");
 
         Assert.Single(screen.Split("Play MultiCoins").Skip(1));
         foreach (string text in new[] { "textResultStatus: You Win", "LocalDetailPlayerName: Ann", "LocalDetailWinRound: Win:1",
@@ -99,7 +91,7 @@ public class RoundTests
     {
         Process bob = Match("ann", "bob");
         Turns(bob, "ann", "tap 0", "tap 4", "tap 8", "tap 1", "tap 7", "tap 6", "tap 2", "tap 5", "tap 3");
-        Send(bob, "wait 2.5", "show");
+        Harness.Send(bob, "wait 2.5", "show");
         string screen = Harness.Until("textResultStatus", 5);
         Assert.Contains("textResultStatus: Draw", screen);
         Assert.Contains("OXO\nOXX\nXOO", screen);
@@ -113,7 +105,7 @@ public class RoundTests
         Turns(bob, "ann", "tap 0", "tap 3", "tap 1", "tap 4", "tap 2");
         Harness.Until("You Win", 6);
         Assert.Contains("Waiting for Bob", Harness.Play("wait 0.5", "press UIResultScreen.ReMatchTheGameButton", "wait 0.5", "show"));
-        Send(bob, "show", "press UIResultScreen.ReMatchTheGameButton", "wait 1.5", "show");
+        Harness.Send(bob, "show", "press UIResultScreen.ReMatchTheGameButton", "wait 1.5", "show");
 
         string screen = Harness.Until("Round:2", 5);
         Assert.Contains("...\n...\n...", screen);
@@ -133,9 +125,9 @@ public class RoundTests
         Turns(ann, "bob", "tap 0", "tap 3", "tap 1", "tap 4", "tap 8", "tap 5");
         Harness.Until("You Lose", 6);
         Harness.Play("press UIResultScreen.ReMatchTheGameButton");
-        Send(ann, "press UIResultScreen.ReMatchTheGameButton");
+        Harness.Send(ann, "press UIResultScreen.ReMatchTheGameButton");
         Harness.Until("Round:2", 5);
-        Send(ann, "wait 0.5", "key escape", "wait 0.5", "show", "press UIController.CancelQuitRunningGameUI", "wait 0.5", "show",
+        Harness.Send(ann, "wait 0.5", "key escape", "wait 0.5", "show", "press UIController.CancelQuitRunningGameUI", "wait 0.5", "show",
             "key escape", "wait 0.5", "press UIController.OnQuitRunningGameUI", "wait 1.5", "show");
 
         string screen = Harness.Until("You will win in", 8);

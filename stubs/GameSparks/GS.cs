@@ -9,17 +9,14 @@ namespace GameSparks.Core
 {
     public static class GS
     {
-        static string storePath;
-
-        // Stand-in only: the store file; by default gamesparks.json in $TTT_DATA, or in ./.ttt-data when that is unset.
-        public static string StorePath
+        // Stand-in only: the store file, gamesparks.json in $TTT_DATA, or in ./.ttt-data when that is unset.
+        static string StorePath
         {
             get
             {
                 string folder = Environment.GetEnvironmentVariable("TTT_DATA");
-                return storePath ?? Path.Combine(string.IsNullOrEmpty(folder) ? ".ttt-data" : folder, "gamesparks.json");
+                return Path.Combine(string.IsNullOrEmpty(folder) ? ".ttt-data" : folder, "gamesparks.json");
             }
-            set { storePath = value; }
         }
 
         // Reads the store fresh under an exclusive lock (retrying while another process holds it), lets answer change it,

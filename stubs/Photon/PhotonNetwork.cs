@@ -148,10 +148,7 @@ public static class PhotonNetwork
     internal static void Call(Action<Photon.PunBehaviour> callback)
     {
         foreach (Photon.PunBehaviour b in UnityEngine.Object.FindObjectsOfType<Photon.PunBehaviour>())
-        {
-            try { callback(b); }
-            catch (Exception e) { UnityEngine.Debug.LogError(e); }
-        }
+            UnityEngine.Engine.Guard(() => callback(b));
     }
 
     internal static Hashtable ToHashtable(object table)
