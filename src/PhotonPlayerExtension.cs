@@ -60,9 +60,10 @@ public class PhotonPlayerExtension : MonoBehaviour {
 
 		}
 		set{
+			if (value == null)
+				return;
 			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
-			// Unlike the winner setter, this has no null check, so a null value throws.
 			hash.Add ("TP", (int)value.ID);
 			nmPhoton.SetRoomCustomProperty(hash);
 		}

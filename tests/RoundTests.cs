@@ -127,7 +127,8 @@ public class RoundTests
         Harness.Play("press UIResultScreen.ReMatchTheGameButton");
         Harness.Send(ann, "press UIResultScreen.ReMatchTheGameButton");
         Harness.Until("Round:2", 5);
-        Harness.Send(ann, "wait 0.5", "key escape", "wait 0.5", "show", "press UIController.CancelQuitRunningGameUI", "wait 0.5", "show",
+        // Ann leaves on Bob's turn; his turn then runs out with no one left to pass it to.
+        Harness.Send(ann, "wait 0.5", "tap 4", "wait 0.5", "key escape", "wait 0.5", "show", "press UIController.CancelQuitRunningGameUI", "wait 0.5", "show",
             "key escape", "wait 0.5", "press UIController.OnQuitRunningGameUI", "wait 1.5", "show");
 
         string screen = Harness.Until("You will win in", 8);
@@ -136,6 +137,7 @@ public class RoundTests
         Assert.Contains("textResultStatus: You Win", screen);
         Assert.Contains("Ann has left the game", screen);
         Assert.False(Harness.Find<UIResultScreen>().rematchButton.IsInteractable());
+        Assert.DoesNotContain("Exception", Harness.Play("wait 10"));
         Harness.Play("key escape");
         Assert.Contains("[MainMenu]", Harness.Until("[MainMenu]", 5));
 
