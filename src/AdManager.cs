@@ -175,6 +175,10 @@ public class AdManager : MonoBehaviour
 
         if (interstitialView == null || !interstitialView.IsLoaded())
         {
+            if (interstitialView != null)
+            {
+                interstitialView.Destroy();
+            }
             RequestInterstitial();
             return false;
         }
@@ -263,6 +267,7 @@ public class AdManager : MonoBehaviour
     public void HandleOnAdFailedToLoadBanner(object sender, AdFailedToLoadEventArgs args)
     {
         print("HandleFailedToReceiveAd event received with message: " + args.Message);
+        bannerView.Destroy();
         loadBannerAd = true;
     }
 
@@ -296,7 +301,7 @@ public class AdManager : MonoBehaviour
 
     public void HandleOnAdFailedToLoadInterstitial(object sender, AdFailedToLoadEventArgs args)
     {
-        interstitialView.Destroy();
+        ((InterstitialAd)sender).Destroy();
         loadInterstitialAd = true;
         print("HandleFailedToReceiveAd event received with message: " + args.Message);
     }

@@ -55,10 +55,15 @@ public class SoundManager : MonoBehaviour
     public void PlaySoundMusicOf(SoundName soundName, float delay)
     {
         soundname = soundName;
-        // Invoke calls the parameterless overload by name after delay seconds. The sound is kept
-        // in one field, so a second delayed request made before the first fires makes both play
-        // the newer sound.
-        Invoke("PlaySoundMusicOf", delay);
+        // Each delayed request keeps its own sound, so a second one made before the first fires
+        // does not replace it.
+        StartCoroutine(PlaySoundMusicOfAfter(soundName, delay));
+    }
+
+    System.Collections.IEnumerator PlaySoundMusicOfAfter(SoundName soundName, float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        PlaySoundMusicOf(soundName);
     }
 
     public void PlaySoundMusicOf()
@@ -191,6 +196,7 @@ public class SoundManager : MonoBehaviour
     {
         audioSourceBackgroundMusic1.Stop();
         audioSourceBackgroundMusic2.Stop();
+        audioSourceBackgroundMusic = null;
     }
 
     /// <summary>

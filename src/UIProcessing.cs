@@ -34,6 +34,7 @@ public class UIProcessing : MonoBehaviour
 
     public void ShowProcessingMessage(string message, bool showBlockPanel = true)
     {
+        CancelInvoke("HideProcessingMessage");
         messageText.text = message;
         // Input is blocked by default unless showBlockPanel is false.
         blockPanel.enabled = showBlockPanel;
@@ -47,6 +48,7 @@ public class UIProcessing : MonoBehaviour
         blockPanel.enabled = false;
         // Called by name, so renaming HideProcessingMessage silently stops the auto-hide. The
         // interval is in seconds.
+        CancelInvoke("HideProcessingMessage");
         Invoke("HideProcessingMessage", autoHideIntervel);
     }
 

@@ -143,5 +143,11 @@ public class MenuTests
         s.PlaySoundMusicOf(SoundName.ResultLoop, false, true);
         Harness.Play("wait 0.7");
         Assert.Equal("- ResultLoop", Clips(s.audioSourceBackgroundMusic1, s.audioSourceBackgroundMusic2));
+
+        // Stopped music starts again when the same track is asked for.
+        s.MuteBackgroundMusic();
+        s.PlaySoundMusicOf(SoundName.ResultLoop, false, true);
+        Harness.Play("wait 0.7");
+        Assert.Equal("ResultLoop -", Clips(s.audioSourceBackgroundMusic1, s.audioSourceBackgroundMusic2));
     }
 }
