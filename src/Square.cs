@@ -93,7 +93,7 @@ public class Square : MonoBehaviour
     {
         sprite.DOKill();
 
-        sprite.sprite = grid.sqaureProperty[0].squarSprite;
+        sprite.sprite = grid.sqaureProperty[(byte)SquareState.empaty].squarSprite;
         sprite.DOFade(1f, 0.1f);
         sprite.transform.DOScale(localScale, 0.1f);
     }

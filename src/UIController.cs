@@ -447,7 +447,7 @@ public class UIController : MonoBehaviour
         {
             NMPhoton.Instance.StorePlayerName(inputFieldName.text);
 
-            UIProcessing.Instance.ShowProcessingMessage("Creating account...", false);
+            UIProcessing.Instance.ShowProcessingMessage(UIProcessing.M_REGISTER_PLAYER, false);
 
             // Skips a second authentication request while one is already running; the processing
             // message is still shown.

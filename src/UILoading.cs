@@ -65,7 +65,7 @@ public class UILoading : UIScreen
         while (true)
         {
             // Cycles through the four messages every 0.5 s: 0,1,2,3,0…
-            idx %= 4;
+            idx %= messages.Length;
             loadingText.text = messages[idx];
             idx++;
             yield return new WaitForSeconds(0.5f);

@@ -220,7 +220,7 @@ public class UIResultScreen : UIPopUp
 
                     if(result != GameResult.Win)
                     {
-                        pointText.ShowAddPointAnimation(PlayerPrefs.GetInt("LASTGAMECOST", 10),false);
+                        pointText.ShowAddPointAnimation(PlayerPrefs.GetInt("LASTGAMECOST", UIPointManager.SINGLE_GAME_COST),false);
                     }
                     if (callback != null) {callback.Invoke();}
                 });

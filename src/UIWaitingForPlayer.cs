@@ -73,7 +73,7 @@ public class UIWaitingForPlayer : UIScreen
         int idx = 0;
         while (true)
         {
-            idx %= 4;
+            idx %= messages.Length;
             opponetPlayerName.text = messages[idx];
             idx++;
             yield return new WaitForSeconds(0.5f);
