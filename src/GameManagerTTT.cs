@@ -613,7 +613,7 @@ public class GameManagerTTT : PhotonPlayerExtension
     void StartNewGame()
     {
         pnCurrentTurnPlayer = myLocalPlayer;
-        pnTurnStartTime = (int)PhotonNetwork.ServerTimestamp;
+        pnTurnStartTime = PhotonNetwork.ServerTimestamp;
     }
 
     void OnMyTurnCompleted()
@@ -627,7 +627,7 @@ public class GameManagerTTT : PhotonPlayerExtension
             // Only a local win or draw stops the hand-off, so after the game ends the turn holder
             // stays on the player who made the final move.
             pnCurrentTurnPlayer = pnCurrentTurnPlayer.GetNext();
-            pnTurnStartTime = (int)PhotonNetwork.ServerTimestamp;
+            pnTurnStartTime = PhotonNetwork.ServerTimestamp;
         }
     }
 

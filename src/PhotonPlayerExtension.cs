@@ -33,20 +33,18 @@ public class PhotonPlayerExtension : MonoBehaviour {
 			return null;
 		}
 		set{
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
 			// A null winner is stored as ID 0, which PhotonPlayer.Find is not expected to match,
 			// so the getter then returns null as well.
-			hash.Add ("WP", (int)(value==null?0:value.ID));
-			nmPhoton.SetRoomCustomProperty(hash);
+			hash.Add ("WP", value==null?0:value.ID);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 		}
 	}
 	protected bool pnReadyToRematch{
 		set{
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
 			hash.Add ("PR", value);
-			nmPhoton.SetPlayerCustomProperty (hash);
+			NMPhoton.Instance.SetPlayerCustomProperty (hash);
 		}
 	}
 	protected PhotonPlayer pnCurrentTurnPlayer{
@@ -62,10 +60,9 @@ public class PhotonPlayerExtension : MonoBehaviour {
 		set{
 			if (value == null)
 				return;
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
-			hash.Add ("TP", (int)value.ID);
-			nmPhoton.SetRoomCustomProperty(hash);
+			hash.Add ("TP", value.ID);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 		}
 	}
 
@@ -74,24 +71,21 @@ public class PhotonPlayerExtension : MonoBehaviour {
 			// Win counts are keyed per player ID, e.g. "GW1" and "GW2", so each side's tally is
 			// kept separately in one room.
 			if (PhotonNetwork.room.CustomProperties.ContainsKey ("GW" + myLocalPlayer.ID)) {
-				var value = (int)PhotonNetwork.room.CustomProperties ["GW" + myLocalPlayer.ID];
-				return value ;
+				return (int)PhotonNetwork.room.CustomProperties ["GW" + myLocalPlayer.ID];
 			}
 			return 0;
 		}
 		set{
-		 	var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
-			hash.Add ("GW" + myLocalPlayer.ID, (int)value );
+			hash.Add ("GW" + myLocalPlayer.ID, value );
 
-			nmPhoton.SetRoomCustomProperty(hash);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 		}
 	}
 	protected int pnOpponentWinCount{
 		get{ 
 			if (PhotonNetwork.room.CustomProperties.ContainsKey ("GW" + opponentPlayer.ID)) {
-				var value = (int)PhotonNetwork.room.CustomProperties ["GW" + opponentPlayer.ID];
-				return value ;
+				return (int)PhotonNetwork.room.CustomProperties ["GW" + opponentPlayer.ID];
 			}
 			return 0;
 		}
@@ -117,18 +111,16 @@ public class PhotonPlayerExtension : MonoBehaviour {
 			
 			// The first read with no "CS" stored writes the master client as first player and
 			// returns it, so this getter has a side effect.
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
 			hash.Add ("CS", PhotonNetwork.masterClient.ID );
-			nmPhoton.SetRoomCustomProperty(hash);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 			return PhotonNetwork.masterClient;
 
 		}
 		set{
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
 			hash.Add ("CS", value==null?0:value.ID );
-			nmPhoton.SetRoomCustomProperty(hash);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 		}
 	}
 	public SquareState oppositePlayerSign{ get{ return localPlayerSign == SquareState.cross ? SquareState.circle : SquareState.cross;} }
@@ -142,10 +134,9 @@ public class PhotonPlayerExtension : MonoBehaviour {
 			return null;
 		}
 		set{
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
 			hash.Add ("GD",value );
-			nmPhoton.SetRoomCustomProperty(hash);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 		}
 	}
 
@@ -157,10 +148,9 @@ public class PhotonPlayerExtension : MonoBehaviour {
 			return null;
 		}
 		set{
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
 			hash.Add ("WG",value );
-			nmPhoton.SetRoomCustomProperty(hash);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 		}
 	}
 
@@ -196,10 +186,9 @@ public class PhotonPlayerExtension : MonoBehaviour {
 			return PhotonNetwork.ServerTimestamp ;
 		}
 		set{
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
 			hash.Add ("ST", value );
-			nmPhoton.SetRoomCustomProperty(hash);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 		}
 	}
 
@@ -218,10 +207,9 @@ public class PhotonPlayerExtension : MonoBehaviour {
 			return (int) PhotonNetwork.room.CustomProperties ["GT"];
 		}
 		set{
-			var nmPhoton = NMPhoton.Instance;
 			ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable ();
 			hash.Add ("GT", value );
-			nmPhoton.SetRoomCustomProperty(hash);
+			NMPhoton.Instance.SetRoomCustomProperty(hash);
 		}
 	}
 }

@@ -119,7 +119,7 @@ public class UIInGameMenu : MonoBehaviour
     public void ShowPopUp(float time, float delay)
     {
         // The banner appears 0.1 s after the panels start to grow.
-        ShowReadyText((delay + 0.1f));
+        ShowReadyText(delay + 0.1f);
 
         playerStatics.DOScaleY(startPosPlayerStatics, 0);
         playerStatics.gameObject.SetActive(true);

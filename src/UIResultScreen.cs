@@ -159,8 +159,7 @@ public class UIResultScreen : UIPopUp
     {
         if (!player.IsLocal && data.ContainsKey("PR"))
         {
-            bool pr = (bool)player.CustomProperties["PR"];
-            if (pr)
+            if ((bool)player.CustomProperties["PR"])
             {
                 OpponentPlayerReady();
             }

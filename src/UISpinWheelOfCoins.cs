@@ -99,7 +99,7 @@ public class UISpinWheelOfCoins : UIPopUp
 
         var index = System.Array.FindIndex(points, (x) => x == collectedCoins);
         
-        angle = (60 * index);
+        angle = 60 * index;
         float finalAngle = (360 * UnityEngine.Random.Range(4, 7)) + angle;
 
         SoundManager.Instance.PlaySoundMusicOf(SoundName.SpinWheelFX, 0.3f);
