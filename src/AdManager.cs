@@ -218,7 +218,7 @@ public class AdManager : MonoBehaviour
         return true;
     }
 
-    public delegate void AdManagerBool(bool bul);
+    public delegate void AdManagerBool(bool hasReward);
     public void ShowRewardedVideoAd( AdManagerBool callback )
     {
         OnRewardedVideoAdClose = callback;

@@ -518,7 +518,7 @@ public class GameManagerTTT : PhotonPlayerExtension
             // result through the "WP" room key.
             pnWinPlayer = myLocalPlayer;
         }
-        else if (CheckIsGameOver())
+        else if (IsGameDraw())
         {
             IsGameOver = true;
             pnWinPlayer = null;
@@ -694,10 +694,9 @@ public class GameManagerTTT : PhotonPlayerExtension
         return isGameWin;
     }
 
-    bool CheckIsGameOver()
+    bool IsGameDraw()
     {
-        // This is a draw test only: it is true when no empty square is left. It runs after
-        // IsGameWin has found no line.
+        // True when no empty square is left. It runs after IsGameWin has found no line.
         if (grid.arrEmpatySquare.Count == 0)
         {
             return true;

@@ -15,7 +15,7 @@ public class UIController : MonoBehaviour
     /// Signature for yes/no callbacks, such as the minimum-balance check passed to
     /// CheckHasEnoughPoints.
     /// </summary>
-    public delegate void UIBool(bool bul);
+    public delegate void UIBool(bool hasMinBalance);
 
     #region EditorScreen
     [Header("Menu Screen")]

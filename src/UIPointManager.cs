@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class UIPointManager : MonoBehaviour
 {
-    public delegate void UIPBoolInt(bool bl, int it);
+    public delegate void UIPBoolInt(bool showAnimation, int pointChange);
     public static UIPBoolInt OnPointsUpdate;
     public static readonly int SINGLE_GAME_COST = 10;
     public static readonly int SINGLE_GAME_REWARD = 30;
