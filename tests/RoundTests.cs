@@ -1,4 +1,4 @@
-// Issue 5's round: this device and a host process matched on the server play to a win, a draw, a
+// A round: this device and a host process matched on the server play to a win, a draw, a
 // rematch and a leave; the rules run in this device's room, where Bob sits idle and his moves are set
 // in the room.
 using System;
